@@ -25,6 +25,9 @@ public partial class
 
 	List<GameObject> playerList = new List<GameObject>();
 	private float deadTime = 300;
+	private Vector3 startPos;
+	private Vector3 destination;
+	private Vector3 flightDir;
 
 	void Awake()
 	{

@@ -148,7 +148,7 @@ public class GameController : NetworkBehaviour {
 								// The burst size is floor(repeatQuota), so it grows every second
 								// wave: 2, 2.5, 3 give 2, 2, 3.
 								repeatQuota += 0.5f;
-								CallRpcStartWave ();
+								RpcStartWave ();
 								repeat = Mathf.FloorToInt (repeatQuota);
 								// At wave 7 the delay is 590. The lower clamp of 60 only applies
 								// from wave 25 on.
@@ -161,7 +161,7 @@ public class GameController : NetworkBehaviour {
 							// to maxWaves. In mode 0 the boss therefore arrives at the start of
 							// the final wave.
 							if (gameType == 0 && wave >= maxWaves) {
-								CallRpcStartBosswave ();
+								RpcStartBosswave ();
 								musicPlayer.Stop ();
 								musicPlayer.clip = Resources.Load ("Audio/GS2_Apache") as AudioClip;
 								musicPlayer.Play ();
@@ -204,7 +204,7 @@ public class GameController : NetworkBehaviour {
 					if (enemyCount <= 0 && isWave == true) {
 						isWave = false;
 						waveTimer = 600;
-						CallRpcEndWave (wave);
+						RpcEndWave (wave);
 						GameObject.Find ("HUDControl").GetComponent<Animator> ().Play ("HUD_WaveOver");
 						//end wave
 
@@ -252,7 +252,7 @@ public class GameController : NetworkBehaviour {
 						musicPlayer.volume = 1;
 						musicPlayer.Play ();
 
-						CallRpcEndGame ();
+						RpcEndGame ();
 
 						// This local list hides the enemyList field used by spawnHooligan.
 						List<GameObject> enemyList = new List<GameObject>();
@@ -283,7 +283,7 @@ public class GameController : NetworkBehaviour {
 					failTime -= 1 * (Time.deltaTime * 60);
 					if (failTime <= 0) {
 						GameObject.Find ("HUDControl").GetComponent<HUDControl> ().startResults (); 
-						CallRpcResults (); //send results
+						RpcResults (); //send results
 					}
 				}
 
@@ -415,7 +415,7 @@ public class GameController : NetworkBehaviour {
 
 			// The epitaph text is not synced. Each machine picks its own stones, so the same grave
 			// can read differently on different screens.
-			CallRpcEpitaphs ();
+			RpcEpitaphs ();
 			//restore epitaphs
 
 			doots [0] = 0;
@@ -639,7 +639,7 @@ public class GameController : NetworkBehaviour {
 		// and load the lobby.
 		if (this.isServer) {//for the host
 			NetworkManager.singleton.StopHost ();
-			CallRpcStopServer();
+			RpcStopServer();
 		} 
 		//disconnect
 
@@ -675,7 +675,7 @@ public class GameController : NetworkBehaviour {
 			}
 		}
 
-		CallRpcEpitaphs ();
+		RpcEpitaphs ();
 	}
 
 	[ClientRpc]
