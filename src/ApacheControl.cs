@@ -190,10 +190,11 @@ public partial class
 		Destroy(gameObject);
 	}
 	/// <summary>
-	/// This only plays hit effects on clients; health is not changed here.
+	/// Each hit costs one health, then plays the hit effects on clients.
 	/// </summary>
 	public void getHit()
 	{
+		health -= 1;
 		RpcHit();
 	}
 

@@ -328,7 +328,7 @@ public class GameController : NetworkBehaviour {
 					}
 					//fade wind out
 				}
-				musicPlayer.volume = Mathf.Clamp (musicPlayer.volume, 0, maxVol);
+				musicPlayer.volume = Mathf.Clamp (musicVol, 0, maxVol);
 			
 			} //client wave effects
 		}//end if not lobby
@@ -486,6 +486,7 @@ public class GameController : NetworkBehaviour {
 			int h = 0;
 			foreach (GameObject player in playerList) {
 				player.GetComponent<PlayerControl>().gameRestart (h);
+				h++;
 			}
 
 			musicPlayer.volume = PlayerPrefs.GetFloat("MusicVolume");
