@@ -5,11 +5,21 @@ using System;
 namespace UnityEngine.AI {
 	public class NavMeshAgent : Behaviour {
 		const float speed = 3.5f;
-		public Vector3 destination;
+		Vector3 target;
+		bool hasPath;
 		public bool isStopped;
 
+		public Vector3 destination {
+			get => target;
+			set {
+				target = value;
+				hasPath = true;
+			}
+		}
+
+		// An agent that was never given a destination stays where it is.
 		internal void Move (float deltaTime) {
-			if (enabled && !isStopped) {
+			if (enabled && !isStopped && hasPath) {
 				transform.position = Vector3.MoveTowards (transform.position, new Vector3 (destination.x, 0, destination.z), speed * deltaTime);
 			}
 		}
