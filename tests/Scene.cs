@@ -1,0 +1,43 @@
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+
+// The tests share the engine stand-in's one scene.
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the example's graveyard the way its host does, and runs frames of 1/60 s.
+/// </summary>
+static class Scene {
+	public static GameController Host (int gamemode = 0, int players = 1) {
+		Graveyard.Build (gamemode, players);
+		PlayerPrefs.SetFloat ("MusicVolume", 0.7f);
+		GameObject.Find ("Network_Manager").GetComponent<NetworkManager> ().StartHost ();
+		Random.InitState (7);
+		Run (1);
+		return GameObject.Find ("GameControl").GetComponent<GameController> ();
+	}
+
+	public static void Run (int frames) {
+		for (int i = 0; i < frames; i++) Engine.Step (1 / 60f);
+	}
+
+	public static HUDControl Hud => GameObject.Find ("HUDControl").GetComponent<HUDControl> ();
+
+	public static GameObject[] Tagged (string tag) => GameObject.FindGameObjectsWithTag (tag);
+
+	public static bool Playing (GameObject gameObject, string state) => gameObject.GetComponent<Animator> ().GetCurrentAnimatorStateInfo (0).IsName (state);
+
+	// A hooligan from its prefab, started by one frame.
+	public static Hooligan_HyperControl Hooligan (Vector3 position) {
+		GameObject hooligan = GameObject.Instantiate (Resources.Load ("Prefabs/Hooligan_Basic") as GameObject, position, Quaternion.identity);
+		Run (1);
+		return hooligan.GetComponent<Hooligan_HyperControl> ();
+	}
+
+	// Ends the wave; the next begins 600 ticks later.
+	public static void NextWave (GameController game) {
+		game.enemyCount = 0;
+		Run (601);
+	}
+}
