@@ -107,8 +107,7 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		public bool enabled = true;
 
-		public bool isVisible => enabled && gameObject.activeInHierarchy && Engine.scene
-			.Where (g => g.activeInHierarchy).SelectMany (g => g.components.OfType<Camera> ()).Any (c => c.Sees (transform.position));
+		public bool isVisible => enabled && gameObject.activeInHierarchy && Engine.Live<Camera> ().Any (c => c.Sees (transform.position));
 	}
 
 	public class Collider : Component {}

@@ -16,19 +16,19 @@ namespace UnityEngine {
 		// then what was destroyed goes and pressed buttons are forgotten.
 		public static void Step (float deltaTime) {
 			Time.deltaTime = deltaTime;
-			foreach (MonoBehaviour behaviour in Behaviours ().Where (b => !b.awoken)) {
+			foreach (MonoBehaviour behaviour in Live<MonoBehaviour> ().Where (b => !b.awoken)) {
 				behaviour.awoken = true;
 				behaviour.Call ("Awake");
 				if (behaviour.enabled) behaviour.Call ("OnEnable");
 			}
-			foreach (MonoBehaviour behaviour in Behaviours ().Where (b => b.awoken && b.enabled && !b.started)) {
+			foreach (MonoBehaviour behaviour in Live<MonoBehaviour> ().Where (b => b.awoken && b.enabled && !b.started)) {
 				behaviour.started = true;
 				behaviour.Call ("Start");
 			}
-			foreach (MonoBehaviour behaviour in Behaviours ().Where (b => b.started && b.enabled)) {
+			foreach (MonoBehaviour behaviour in Live<MonoBehaviour> ().Where (b => b.started && b.enabled)) {
 				behaviour.Call ("Update");
 			}
-			foreach (NavMeshAgent agent in scene.Where (g => g.activeInHierarchy).SelectMany (g => g.components.OfType<NavMeshAgent> ()).ToList ()) {
+			foreach (NavMeshAgent agent in Live<NavMeshAgent> ()) {
 				agent.Move (deltaTime);
 			}
 			foreach (GameObject gameObject in doomed.OfType<GameObject> ()) {
@@ -39,8 +39,9 @@ namespace UnityEngine {
 			pressed.Clear ();
 		}
 
-		static List<MonoBehaviour> Behaviours () {
-			return scene.Where (g => g.activeInHierarchy).SelectMany (g => g.components.OfType<MonoBehaviour> ()).ToList ();
+		// The components of type T on the scene's active objects.
+		internal static List<T> Live<T> () {
+			return scene.Where (g => g.activeInHierarchy).SelectMany (g => g.components.OfType<T> ()).ToList ();
 		}
 
 		// A GameObject asset is a prefab and leaves the scene.
