@@ -169,10 +169,8 @@ public class JobTests {
 		Assert.Equal ("Scene_Lobby", SceneManager.GetActiveScene ().name);
 		Assert.Null (GameObject.Find ("GameControl"));
 
-		Graveyard.Build (0);
-		NetworkManager client = GameObject.Find ("Network_Manager").GetComponent<NetworkManager> ();
-		client.StartClient ();
-		Run (1);
+		Client ();
+		NetworkManager client = NetworkManager.singleton;
 		Hud.disconnectFrom ();
 		Assert.False (client.isNetworkActive);
 		Assert.Equal ("Scene_Lobby", SceneManager.GetActiveScene ().name);
@@ -342,11 +340,7 @@ public class JobTests {
 
 	[Fact]
 	public void Job17_ClientSide () {
-		Graveyard.Build (0, 2);
-		PlayerPrefs.SetFloat ("MusicVolume", 0.7f);
-		GameObject.Find ("Network_Manager").GetComponent<NetworkManager> ().StartClient ();
-		Run (1);
-		GameController game = GameObject.Find ("GameControl").GetComponent<GameController> ();
+		GameController game = Client (2);
 		game.gameObject.SendMessage ("RpcEndWave", 1);
 		Run (30);
 		Assert.Equal (0.4, game.musicPlayer.volume, 3);

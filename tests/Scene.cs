@@ -9,10 +9,16 @@ using Xunit;
 /// Starts the example's graveyard the way its host does, and runs frames of 1/60 s.
 /// </summary>
 static class Scene {
-	public static GameController Host (int gamemode = 0, int players = 1) {
+	public static GameController Host (int gamemode = 0, int players = 1) => Join (gamemode, players, true);
+
+	public static GameController Client (int players = 1) => Join (0, players, false);
+
+	static GameController Join (int gamemode, int players, bool host) {
 		Graveyard.Build (gamemode, players);
 		PlayerPrefs.SetFloat ("MusicVolume", 0.7f);
-		GameObject.Find ("Network_Manager").GetComponent<NetworkManager> ().StartHost ();
+		NetworkManager manager = GameObject.Find ("Network_Manager").GetComponent<NetworkManager> ();
+		if (host) manager.StartHost ();
+		else manager.StartClient ();
 		Random.InitState (7);
 		Run (1);
 		return GameObject.Find ("GameControl").GetComponent<GameController> ();
