@@ -89,7 +89,7 @@ public class HUDControl : MonoBehaviour {
     if(Mathf.Abs(healthTo - healthDisp) > 0.2f){
       // At 60 fps the display closes half the gap each frame; from 100 toward 50 it shows 75, then
       // 62.5. Within 0.2 it snaps to the target.
-      healthDisp += (healthTo - healthDisp) * 0.5f * (Time.deltaTime * 60);
+      healthDisp += (healthTo - healthDisp) * (1f - Mathf.Pow(0.5f, Time.deltaTime * 60));
     }
     else{
       healthDisp = healthTo;
@@ -98,7 +98,7 @@ public class HUDControl : MonoBehaviour {
     calciumGroup.transform.position = calciumPos + new Vector2(0, calciumY);
     if(healthY > 0.1f){
       // At 60 fps the offset halves each frame, for example 8, 4, 2, and snaps to 0 below 0.1.
-      healthY = healthY * 0.5f * (Time.deltaTime * 60);
+      healthY = healthY * Mathf.Pow(0.5f, Time.deltaTime * 60);
     }
     else{
       healthY = 0f;
@@ -108,7 +108,7 @@ public class HUDControl : MonoBehaviour {
     healthText.text = Mathf.RoundToInt(healthDisp).ToString();
     calciumText.text = calciumLevel.ToString();
     if(calciumY > 0.1f){
-      calciumY = calciumY * 0.75f * (Time.deltaTime * 60);
+      calciumY = calciumY * Mathf.Pow(0.75f, Time.deltaTime * 60);
     }
     else{
       calciumY = 0f;

@@ -196,6 +196,12 @@ public class JobTests {
 		Assert.Equal ("3", hud.calciumText.text);
 		Assert.Equal ("10", hud.enemyCount.text);
 		Assert.Equal ("WAVE 0", hud.waveCount.text);
+		// At 30 fps the bobs still settle.
+		hud.healthY = 8;
+		hud.calciumY = 8;
+		for (int i = 0; i < 30; i++) Engine.Step (1 / 30f);
+		Assert.Equal (0, hud.healthY);
+		Assert.Equal (0, hud.calciumY);
 	}
 
 	static GameObject[] Plates () => Tagged ("Untagged").Where (g => g.name == "Player_NamePlate(Clone)").ToArray ();

@@ -137,6 +137,7 @@ namespace UnityEngine {
 		public static float Clamp (float value, float min, float max) => value < min ? min : value > max ? max : value;
 		public static int Clamp (int value, int min, int max) => value < min ? min : value > max ? max : value;
 		public static float Abs (float f) => Math.Abs (f);
+		public static float Pow (float f, float p) => (float)Math.Pow (f, p);
 	}
 
 	public static class Random {
