@@ -176,6 +176,9 @@ public class HUDControl : MonoBehaviour {
   }
 
   public void resumeGame(){
+    foreach(GameObject playerObj in playerList){
+      playerObj.GetComponent<PlayerControl>().menu = false;
+    }
     pauseGroup.SetActive(false);
     isMenu = false;
     Cursor.visible = false;

@@ -234,6 +234,7 @@ public class JobTests {
 		Engine.Press ("Cancel");
 		Run (1);
 		Hud.resumeGame ();
+		Assert.All (Tagged ("Player"), p => Assert.False (p.GetComponent<PlayerControl> ().menu));
 		Assert.False (Hud.pauseGroup.activeSelf);
 		Assert.False (Cursor.visible);
 		Assert.Equal (CursorLockMode.Locked, Cursor.lockState);
