@@ -115,7 +115,7 @@ public partial class
 					// zero.
 					if (vel > 0)
 					{
-						transform.position = Vector3.MoveTowards(transform.position, transform.position + flightDir * 8, vel);
+						transform.position = Vector3.MoveTowards(transform.position, transform.position + flightDir * 8, vel * (Time.deltaTime * 60));
 						vel -= 0.002f * (Time.deltaTime * 60);
 					}
 					if (vel <= 0)
@@ -127,12 +127,12 @@ public partial class
 
 			if (isDead)
 			{
-				transform.Rotate(new Vector3(0, vel * 4, 0));
+				transform.Rotate(new Vector3(0, vel * 4 * (Time.deltaTime * 60), 0));
 				vel += 0.002f * (Time.deltaTime * 60);
 
 				deadTime -= Time.deltaTime * 60;
 
-				transform.position = Vector3.MoveTowards(transform.position, new Vector3(33.6f, -0.4f, 87.7f), vel);
+				transform.position = Vector3.MoveTowards(transform.position, new Vector3(33.6f, -0.4f, 87.7f), vel * (Time.deltaTime * 60));
 				// The crash ends on hitting the ground or after 300 frames (about 5 seconds).
 				if (transform.position.y < 0 || deadTime <= 0)
 				{

@@ -90,6 +90,13 @@ public class JobTests {
 		Assert.All (Tagged ("Rocket"), r => Assert.Equal (0.3f, r.GetComponent<RocketControl> ().speed));
 		Assert.Contains (boss.rocketTarg, Tagged ("Player"));
 		Assert.Equal (0, heli.transform.rotation.eulerAngles.x, 3);
+		// Once a leg has begun, a stop from a speed of 0.3 coasts about 22.7 units, at 30 fps as at 60.
+		Run ((int)boss.destTimer + 1);
+		boss.reachDest = true;
+		boss.vel = 0.3f;
+		Vector3 from = heli.transform.position;
+		for (int i = 0; i < 90; i++) Engine.Step (1 / 30f);
+		Assert.InRange ((heli.transform.position - from).magnitude, 22f, 23.5f);
 		boss.getHit ();
 		Assert.Equal (19, boss.health);
 		Assert.True (Playing (heli, "Apache_Impact"));
