@@ -186,6 +186,11 @@ public partial class
 	[ClientRpc]
 	void RpcCrash()
 	{
+		// The host's own client shares the server's object, which has already done this.
+		if (isServer)
+		{
+			return;
+		}
 		Instantiate(Resources.Load("Effects/Effect_Mushroom") as GameObject, transform.position, Quaternion.Euler(Vector3.zero));
 		Destroy(gameObject);
 	}

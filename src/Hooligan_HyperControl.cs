@@ -326,6 +326,10 @@ public class Hooligan_HyperControl : EnemyClass{
 
   [ClientRpc]
   void RpcDestroy(){
+    // The host's own client shares the server's object, which has already done this.
+    if(isServer){
+      return;
+    }
     Instantiate(Resources.Load("Effects/Particles_Enemy_Death")as GameObject, transform.position, Quaternion.Euler(Vector3.zero));
     Destroy(gameObject);
   }
