@@ -5,7 +5,8 @@ using UnityEngine.Networking;
 
 // The host: builds the graveyard in the game mode given (0, or 1 for endless), saves the lobby's music volume,
 // starts hosting and runs frames of 1/60 s. Once a second it sends the kick clip's castKick event to each
-// hooligan that is kicking. It prints what the HUD shows whenever that changes, and stops once restartGame
+// hooligan that is kicking, and ends the drink clip of each one drinking: its playSlurp and endDrink events,
+// then back to idle. It prints what the HUD shows whenever that changes, and stops once restartGame
 // has run, or after ten minutes of game time.
 int mode = args.Length > 0 ? int.Parse (args [0]) : 0;
 Graveyard.Build (mode);
@@ -24,7 +25,13 @@ while (frame < 60 * 600 && !restarted) {
 	GameObject[] hooligans = GameObject.FindGameObjectsWithTag ("Enemy");
 	if (frame % 60 == 0) {
 		foreach (GameObject hooligan in hooligans) {
-			if (hooligan.GetComponent<Animator> ().GetBool ("Kicking")) hooligan.SendMessage ("castKick");
+			Animator anim = hooligan.GetComponent<Animator> ();
+			if (anim.GetBool ("Kicking")) hooligan.SendMessage ("castKick");
+			if (anim.GetCurrentAnimatorStateInfo (0).IsName ("Hooligan_Drink")) {
+				hooligan.SendMessage ("playSlurp");
+				hooligan.SendMessage ("endDrink");
+				anim.Play ("Hooligan_Idle");
+			}
 		}
 	}
 	Show ("wave", hud.waveCount.text);

@@ -55,6 +55,7 @@ public class Hooligan_HyperControl : EnemyClass{
           isWalking = true;
         }
         if(slurpTime > 0){
+          slurpTime -= 1;
           if(slurpTime <= 0){
             drink = true;
             slurpTime = 480;
