@@ -255,7 +255,7 @@ public class Hooligan_HyperControl : EnemyClass{
   }
 
   void OnTriggerEnter(Collider col){
-    if(col.transform.tag == "Explosion"){
+    if(col.transform.tag == "Explosion" && isServer){
       if(!stunned){
         agent.isStopped = true;
         agent.enabled = false;
