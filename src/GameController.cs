@@ -636,11 +636,11 @@ public class GameController : NetworkBehaviour {
 			NetworkManager.singleton.StopClient ();
 		} 
 
-		// The host stops its server and client here. It then asks the remaining clients to leave
-		// and load the lobby.
+		// The host asks the remaining clients to leave and load the lobby while its server still
+		// runs, then stops its server and client.
 		if (this.isServer) {//for the host
-			NetworkManager.singleton.StopHost ();
 			RpcStopServer();
+			NetworkManager.singleton.StopHost ();
 		} 
 		//disconnect
 
