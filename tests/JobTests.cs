@@ -95,7 +95,7 @@ public class JobTests {
 		boss.reachDest = true;
 		boss.vel = 0.3f;
 		Vector3 from = heli.transform.position;
-		for (int i = 0; i < 90; i++) Engine.Step (1 / 30f);
+		Run (90, 1 / 30f);
 		Assert.InRange ((heli.transform.position - from).magnitude, 22f, 23.5f);
 		boss.getHit ();
 		Assert.Equal (19, boss.health);
@@ -206,7 +206,7 @@ public class JobTests {
 		// At 30 fps the bobs still settle.
 		hud.healthY = 8;
 		hud.calciumY = 8;
-		for (int i = 0; i < 30; i++) Engine.Step (1 / 30f);
+		Run (30, 1 / 30f);
 		Assert.Equal (0, hud.healthY);
 		Assert.Equal (0, hud.calciumY);
 	}

@@ -6,7 +6,7 @@ using Xunit;
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
 /// <summary>
-/// Starts the example's graveyard the way its host does, and runs frames of 1/60 s.
+/// Starts the example's graveyard the way its host does, and runs frames, of 1/60 s unless told otherwise.
 /// </summary>
 static class Scene {
 	public static GameController Host (int gamemode = 0, int players = 1) => Join (gamemode, players, true);
@@ -24,8 +24,8 @@ static class Scene {
 		return GameObject.Find ("GameControl").GetComponent<GameController> ();
 	}
 
-	public static void Run (int frames) {
-		for (int i = 0; i < frames; i++) Engine.Step (1 / 60f);
+	public static void Run (int frames, float deltaTime = 1 / 60f) {
+		for (int i = 0; i < frames; i++) Engine.Step (deltaTime);
 	}
 
 	public static HUDControl Hud => GameObject.Find ("HUDControl").GetComponent<HUDControl> ();
