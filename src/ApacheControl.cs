@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 
-public partial class
-	ApacheControl
-	:
-	NetworkBehaviour
+public class ApacheControl : NetworkBehaviour
 {
 	public GameObject topProp;
 	public GameObject tailProp;

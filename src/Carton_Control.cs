@@ -4,9 +4,6 @@ using UnityEngine.Networking;
 /// <summary>
 /// It has no members and only makes the object a NetworkBehaviour.
 /// </summary>
-public class
-	Carton_Control
-	:
-	NetworkBehaviour
+public class Carton_Control : NetworkBehaviour
 {
 }
