@@ -151,7 +151,7 @@ public class ApacheControl : NetworkBehaviour
 		{
 			// Rounding 0 to Count - 0.6 always gives a valid index: 3 players give 0 to 2.4, so 0,
 			// 1 or 2.
-			rocketTarg = playerList[Mathf.RoundToInt(Random.Range(0f, (float)playerList.Count - 0.6f))].gameObject;
+			rocketTarg = playerList[Mathf.RoundToInt(Random.Range(0f, playerList.Count - 0.6f))];
 			pointTo = Quaternion.LookRotation(rocketTarg.transform.position - transform.position);
 			pointTo = Quaternion.Euler(new Vector3(0, pointTo.eulerAngles.y, 0));
 		}

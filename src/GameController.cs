@@ -166,7 +166,7 @@ public class GameController : NetworkBehaviour {
 								musicPlayer.clip = Resources.Load ("Audio/GS2_Apache") as AudioClip;
 								musicPlayer.Play ();
 
-								GameObject apache = (GameObject)Instantiate (Resources.Load ("Prefabs/Apache_Parent") as GameObject, new Vector3 (-10.3f, 11.92f, -158.8f), Quaternion.Euler (0, 0, 0));//create the boss
+								GameObject apache = Instantiate (Resources.Load ("Prefabs/Apache_Parent") as GameObject, new Vector3 (-10.3f, 11.92f, -158.8f), Quaternion.Euler (0, 0, 0));//create the boss
 								NetworkServer.Spawn (apache);
 
 
@@ -371,31 +371,31 @@ public class GameController : NetworkBehaviour {
 
 
 			//spawn the new graves
-			GameObject replaceGrave = (GameObject)Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-10.0f, 0.09f, -9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
+			GameObject replaceGrave = Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-10.0f, 0.09f, -9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
 			NetworkServer.Spawn (replaceGrave);
 		
-			replaceGrave = (GameObject)Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (0.0f, 0.09f, -9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
+			replaceGrave = Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (0.0f, 0.09f, -9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
 			NetworkServer.Spawn (replaceGrave);
 			
-			replaceGrave = (GameObject)Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-20.0f, 0.09f, 0.08f), Quaternion.Euler (-90, 0, 0));//create the grave
+			replaceGrave = Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-20.0f, 0.09f, 0.08f), Quaternion.Euler (-90, 0, 0));//create the grave
 			NetworkServer.Spawn (replaceGrave);
 			
-			replaceGrave = (GameObject)Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-10.0f, 0.09f, -0.92f), Quaternion.Euler (-90, 0, 0));//create the grave
+			replaceGrave = Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-10.0f, 0.09f, -0.92f), Quaternion.Euler (-90, 0, 0));//create the grave
 			NetworkServer.Spawn (replaceGrave);
 			
-			replaceGrave = (GameObject)Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (0.0f, 0.09f, -0.92f), Quaternion.Euler (-90, 0, 0));//create the grave
+			replaceGrave = Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (0.0f, 0.09f, -0.92f), Quaternion.Euler (-90, 0, 0));//create the grave
 			NetworkServer.Spawn (replaceGrave);
 			
-			replaceGrave = (GameObject)Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-20.0f, 0.09f, 9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
+			replaceGrave = Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-20.0f, 0.09f, 9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
 			NetworkServer.Spawn (replaceGrave);
 			
-			replaceGrave = (GameObject)Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-10.0f, 0.09f, 9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
+			replaceGrave = Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-10.0f, 0.09f, 9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
 			NetworkServer.Spawn (replaceGrave);
 			
-			replaceGrave = (GameObject)Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (0.0f, 0.09f, 9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
+			replaceGrave = Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (0.0f, 0.09f, 9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
 			NetworkServer.Spawn (replaceGrave);
 			
-			replaceGrave = (GameObject)Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-20.0f, 0.09f, -9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
+			replaceGrave = Instantiate (Resources.Load ("Prefabs/Graveyard_Grave") as GameObject, new Vector3 (-20.0f, 0.09f, -9.92f), Quaternion.Euler (-90, 0, 0));//create the grave
 			NetworkServer.Spawn (replaceGrave);
 		
 			// These values match the field initializers, so a restarted round behaves like the
@@ -539,7 +539,7 @@ public class GameController : NetworkBehaviour {
 		}
 
 			// At least one object tagged Spawner must exist, or the index lookup throws.
-			GameObject enemySpawn = (GameObject)Instantiate(enemyList[Mathf.RoundToInt(Random.Range(0,enemyList.Count - 0.6f))], spawnerList[Mathf.RoundToInt(Random.Range(0,spawnerList.Count - 0.6f))].transform.position, transform.rotation);//create the enemy
+			GameObject enemySpawn = Instantiate(enemyList[Mathf.RoundToInt(Random.Range(0,enemyList.Count - 0.6f))], spawnerList[Mathf.RoundToInt(Random.Range(0,spawnerList.Count - 0.6f))].transform.position, transform.rotation);//create the enemy
 			NetworkServer.Spawn(enemySpawn);
 
 		} else {

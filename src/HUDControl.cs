@@ -69,7 +69,7 @@ public class HUDControl : MonoBehaviour {
           foreach(GameObject playerObj in playerList){
             // Only players whose third-person renderer is visible to some camera get a plate.
             if(playerObj.GetComponent<PlayerControl>().thirdpersonModel.GetComponentInChildren<Renderer>().isVisible){
-              print(Camera.main.gameObject.name.ToString() + ' ' + Camera.main.WorldToScreenPoint(playerObj.transform.position).ToString());
+              print(Camera.main.gameObject.name + ' ' + Camera.main.WorldToScreenPoint(playerObj.transform.position).ToString());
               // Screen position in pixels of a point 2 units above the player, used directly as
               // the plate's position.
               Vector3 labelPos = Camera.main.WorldToScreenPoint(playerObj.transform.position + Vector3.up * 2f);
@@ -77,7 +77,7 @@ public class HUDControl : MonoBehaviour {
               GameObject nameLabel = Instantiate(Resources.Load("Prefabs/Player_NamePlate")as GameObject, labelPos, Quaternion.Euler(Vector3.zero), transform);
               nameLabel.transform.position = labelPos;
               labelList.Add(nameLabel);
-              print(Camera.main.gameObject.name.ToString() + ' ' + Camera.main.WorldToScreenPoint(playerObj.transform.position).ToString());
+              print(Camera.main.gameObject.name + ' ' + Camera.main.WorldToScreenPoint(playerObj.transform.position).ToString());
               nameLabel.GetComponent<Text>().text = playerObj.GetComponent<PlayerControl>().userName;
             }
           }

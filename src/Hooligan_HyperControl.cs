@@ -167,7 +167,7 @@ public class Hooligan_HyperControl : EnemyClass{
     if(graveList.Count > 0){
       // Rounding a value from 0 to Count - 0.6 yields every index from 0 to Count - 1; with 3
       // graves the range is 0 to 2.4. With no graves nothing changes.
-      graveTarg = graveList[Mathf.RoundToInt(Random.Range(0f, graveList.Count - 0.6f))].gameObject;
+      graveTarg = graveList[Mathf.RoundToInt(Random.Range(0f, graveList.Count - 0.6f))];
       agent.destination = graveTarg.transform.position;
       agent.isStopped = false;
     }
@@ -224,7 +224,7 @@ public class Hooligan_HyperControl : EnemyClass{
       // past the 140 threshold.
       if(col.gameObject.GetComponent<Rigidbody>().velocity.magnitude > 4f){
         Instantiate(Resources.Load("Effects/Effect_Slap")as GameObject, col.contacts[0].point, Quaternion.Euler(Vector3.zero));
-        AudioSource.PlayClipAtPoint((AudioClip)Resources.Load("Audio/Snd_Punch")as AudioClip, transform.position);
+        AudioSource.PlayClipAtPoint(Resources.Load("Audio/Snd_Punch")as AudioClip, transform.position);
         stun = 300;
         gameObject.layer = 13;
         agent.isStopped = true;
@@ -268,7 +268,7 @@ public class Hooligan_HyperControl : EnemyClass{
       }
       // The push is not normalized, so it grows with distance from the explosion centre: 2 units
       // away gives 2000. It applies whether or not the enemy was already stunned.
-      rigidBody.AddForce((transform.position - col.gameObject.transform.gameObject.transform.position) * 1000f);
+      rigidBody.AddForce((transform.position - col.transform.position) * 1000f);
     }
   }
 
@@ -290,7 +290,7 @@ public class Hooligan_HyperControl : EnemyClass{
   }
 
   public void stepSound(){
-    stepPlayer.clip = (AudioClip)Resources.Load("Audio/Snd_EnemyStep")as AudioClip;
+    stepPlayer.clip = Resources.Load("Audio/Snd_EnemyStep")as AudioClip;
     stepPlayer.pitch = Random.Range(0.8f,1.2f);
     stepPlayer.Play();
   }
@@ -354,11 +354,11 @@ public class Hooligan_HyperControl : EnemyClass{
   [ClientRpc]
   void RpcSpawnSmack(Vector3 pos){
     Instantiate(Resources.Load("Effects/Effect_Slap")as GameObject, pos, Quaternion.Euler(Vector3.zero));
-    AudioSource.PlayClipAtPoint((AudioClip)Resources.Load("Audio/Snd_Punch")as AudioClip, transform.position);
+    AudioSource.PlayClipAtPoint(Resources.Load("Audio/Snd_Punch")as AudioClip, transform.position);
   }
 
   public void playSlurp(){
-    stepPlayer.clip = (AudioClip)Resources.Load("Audio/Snd_Slurp")as AudioClip;
+    stepPlayer.clip = Resources.Load("Audio/Snd_Slurp")as AudioClip;
     stepPlayer.Play();
   }
 
