@@ -164,12 +164,12 @@ public class ApacheControl : NetworkBehaviour
 			return;
 		}
 		AudioSource.PlayClipAtPoint(Resources.Load("Audio/Snd_RocketLaunch") as AudioClip, transform.position, 2f);
-		GameObject temp = Instantiate(Resources.Load("Prefabs/Rocket") as GameObject, turretLeft.transform.position, Quaternion.LookRotation((rocketTarg.transform.position - turretLeft.transform.position).normalized));
-		NetworkServer.Spawn(temp);
-		temp.GetComponent<RocketControl>().speed = 0.3f;
-		temp = Instantiate(Resources.Load("Prefabs/Rocket") as GameObject, turretRight.transform.position, Quaternion.LookRotation((rocketTarg.transform.position - turretRight.transform.position).normalized));
-		NetworkServer.Spawn(temp);
-		temp.GetComponent<RocketControl>().speed = 0.3f;
+		GameObject rocket = Instantiate(Resources.Load("Prefabs/Rocket") as GameObject, turretLeft.transform.position, Quaternion.LookRotation((rocketTarg.transform.position - turretLeft.transform.position).normalized));
+		NetworkServer.Spawn(rocket);
+		rocket.GetComponent<RocketControl>().speed = 0.3f;
+		rocket = Instantiate(Resources.Load("Prefabs/Rocket") as GameObject, turretRight.transform.position, Quaternion.LookRotation((rocketTarg.transform.position - turretRight.transform.position).normalized));
+		NetworkServer.Spawn(rocket);
+		rocket.GetComponent<RocketControl>().speed = 0.3f;
 		Instantiate(Resources.Load("Effects/Particles_Rocket_Fire") as GameObject, turretLeft.transform.position, turretLeft.transform.rotation);
 		Instantiate(Resources.Load("Effects/Particles_Rocket_Fire") as GameObject, turretRight.transform.position, turretRight.transform.rotation);
 		RpcFire();

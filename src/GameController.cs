@@ -361,12 +361,12 @@ public class GameController : NetworkBehaviour {
 
 			}
 			GameObject[] playerList = GameObject.FindGameObjectsWithTag ("Player");
-			int h = 0;
+			int playerNum = 0;
 			// Each player gets an index from 0 upward, in the order FindGameObjectsWithTag returns
 			// them.
 			foreach (GameObject player in playerList) {
-				player.GetComponent<PlayerControl>().gameRestart (h);
-				h++;
+				player.GetComponent<PlayerControl>().gameRestart (playerNum);
+				playerNum++;
 			}
 
 
@@ -483,10 +483,10 @@ public class GameController : NetworkBehaviour {
 				
 			}
 			GameObject[] playerList = GameObject.FindGameObjectsWithTag ("Player");
-			int h = 0;
+			int playerNum = 0;
 			foreach (GameObject player in playerList) {
-				player.GetComponent<PlayerControl>().gameRestart (h);
-				h++;
+				player.GetComponent<PlayerControl>().gameRestart (playerNum);
+				playerNum++;
 			}
 
 			musicPlayer.volume = PlayerPrefs.GetFloat("MusicVolume");

@@ -88,10 +88,10 @@ public class Hooligan_HyperControl : EnemyClass{
               isKicking = false;
               RpcEnableCol();
               findTarget();
-              UnityEngine.AI.NavMeshHit stuns;
+              UnityEngine.AI.NavMeshHit navHit;
               if(agent.isStopped){
-                if(UnityEngine.AI.NavMesh.SamplePosition(transform.position, out stuns, 8f, 1)) {
-                  transform.position = stuns.position;
+                if(UnityEngine.AI.NavMesh.SamplePosition(transform.position, out navHit, 8f, 1)) {
+                  transform.position = navHit.position;
                   agent.isStopped = false;
                   findTarget();
                 }

@@ -18,9 +18,9 @@ public class PlayerControl : NetworkBehaviour {
 		}
 	}
 
-	public void gameRestart (int h) {
-		playerNum = h;
-		transform.position = GameObject.Find ("GameControl").GetComponent<GameController> ().spawnPoints [h].transform.position;
+	public void gameRestart (int playerNum) {
+		this.playerNum = playerNum;
+		transform.position = GameObject.Find ("GameControl").GetComponent<GameController> ().spawnPoints [playerNum].transform.position;
 		gameOver = false;
 	}
 
