@@ -7,13 +7,13 @@ using Xunit;
 using static Scene;
 
 /// <summary>
-/// One test a job of shared/JOBS.md, started as the engine or the host starts it.
+/// One test for each thing the game does, started as the engine or the host starts it.
 /// </summary>
 public class JobTests {
 	static string[] Stones (GameController game) => game.epitaphs.Select (e => e.Replace ('$', '\n')).ToArray ();
 
 	[Fact]
-	public void Job01_RoundStart () {
+	public void RoundStart () {
 		Graveyard.Build (1);
 		PlayerPrefs.SetFloat ("MusicVolume", 0.4f);
 		GameObject.Find ("Network_Manager").GetComponent<NetworkManager> ().StartHost ();
@@ -27,7 +27,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job02_HooliganWaves () {
+	public void HooliganWaves () {
 		GameController game = Host ();
 		Run (598);
 		Assert.Empty (Tagged ("Enemy"));
@@ -49,7 +49,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job03_WaveOverNextWave () {
+	public void WaveOverNextWave () {
 		GameController game = Host ();
 		GraveControl grave = Tagged ("Grave") [0].GetComponent<GraveControl> ();
 		grave.getKicked ();
@@ -70,7 +70,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job04_BossWave () {
+	public void BossWave () {
 		GameController game = Host (0);
 		game.wave = 6;
 		NextWave (game);
@@ -81,7 +81,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job05_TheBoss () {
+	public void TheBoss () {
 		Host (0, 2);
 		GameObject heli = GameObject.Instantiate (Resources.Load ("Prefabs/Apache_Parent") as GameObject, new Vector3 (-10, 10, 0), Quaternion.identity);
 		ApacheControl boss = heli.GetComponent<ApacheControl> ();
@@ -108,7 +108,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job06_Win () {
+	public void Win () {
 		GameController game = Host (0, 2);
 		Hooligan_HyperControl hooligan = Hooligan (new Vector3 (-40, 0, 0));
 		game.doots [1] = 3;
@@ -127,7 +127,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job07_Defeat () {
+	public void Defeat () {
 		GameController game = Host (0, 2);
 		Hooligan_HyperControl hooligan = Hooligan (new Vector3 (-40, 0, 0));
 		game.kills [0] = 6;
@@ -144,7 +144,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job08_ResultsAndRestart () {
+	public void ResultsAndRestart () {
 		GameController game = Host (0, 2);
 		Hooligan (new Vector3 (-40, 0, 0));
 		Tagged ("Player") [1].transform.position = new Vector3 (50, 0, 50);
@@ -169,7 +169,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job09_LeaveTheMatch () {
+	public void LeaveTheMatch () {
 		Host ();
 		Hud.disconnectFrom ();
 		Assert.False (NetworkServer.active);
@@ -184,7 +184,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job10_HudReadouts () {
+	public void HudReadouts () {
 		Host ();
 		Run (20);
 		HUDControl hud = Hud;
@@ -214,7 +214,7 @@ public class JobTests {
 	static GameObject[] Plates () => Tagged ("Untagged").Where (g => g.name == "Player_NamePlate(Clone)").ToArray ();
 
 	[Fact]
-	public void Job11_NamePlates () {
+	public void NamePlates () {
 		Host (0, 2);
 		Run (1);
 		Assert.Equal (new[] { "Digger 1", "Digger 2" }, Plates ().Select (p => p.GetComponent<UnityEngine.UI.Text> ().text));
@@ -225,7 +225,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job12_PauseMenu () {
+	public void PauseMenu () {
 		Host (0, 2);
 		Run (1);
 		Engine.Press ("Cancel");
@@ -248,7 +248,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job13_HooliganAtTheGraves () {
+	public void HooliganAtTheGraves () {
 		Host ();
 		foreach (GameObject grave in Tagged ("Grave").Skip (2)) NetworkServer.Destroy (grave);
 		Run (1);
@@ -270,7 +270,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job14_SlapsAndStuns () {
+	public void SlapsAndStuns () {
 		Host ();
 		Hooligan_HyperControl hooligan = Hooligan (new Vector3 (-40, 0, 0));
 		hooligan.getSlapped (Vector3.forward);
@@ -303,7 +303,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job15_HooliganDeath () {
+	public void HooliganDeath () {
 		GameController game = Host ();
 		Hooligan_HyperControl thrown = Hooligan (new Vector3 (-40, 0, 0));
 		Hooligan_HyperControl unthrown = Hooligan (new Vector3 (-40, 0, 5));
@@ -324,7 +324,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job16_HooliganEndAndEvents () {
+	public void HooliganEndAndEvents () {
 		Host ();
 		Hooligan_HyperControl dancer = Hooligan (new Vector3 (-40, 0, 0));
 		dancer.gameObject.SendMessage ("gameEnd");
@@ -353,7 +353,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job17_ClientSide () {
+	public void ClientSide () {
 		GameController game = Client (2);
 		game.gameObject.SendMessage ("RpcEndWave", 1);
 		Run (30);
@@ -373,7 +373,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job18_EpitaphsAgain () {
+	public void EpitaphsAgain () {
 		GameController game = Host ();
 		foreach (GameObject grave in Tagged ("Grave")) grave.GetComponentInChildren<TextMesh> ().text = "";
 		game.writeStones ();
@@ -381,7 +381,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Job19_CameraDepth () {
+	public void CameraDepth () {
 		Host ();
 		Camera camera = Camera.main;
 		Assert.Equal (DepthTextureMode.Depth, camera.depthTextureMode);
