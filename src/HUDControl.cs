@@ -135,13 +135,7 @@ public class HUDControl : MonoBehaviour {
         Cursor.lockState = CursorLockMode.None;
       }
       else{
-        foreach(GameObject playerObj in playerList){
-          playerObj.GetComponent<PlayerControl>().menu = false;
-        }
-        pauseGroup.SetActive(false);
-        isMenu = false;
-        Cursor.visible = false;
-        Cursor.lockState = CursorLockMode.Locked;
+        resumeGame();
       }
     }
 	}
